@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Resources;
@@ -21,7 +22,7 @@ namespace brariNo.Tests
     {
         private static readonly ResourceManager Images = new ResourceManager("brariNo.Properties.Resources", typeof(syslog).Assembly);
         private readonly Thread _thread;
-        public readonly syslog Form;
+        public syslog Form;
 
         public FormHost(bool freshSettings = true, bool waitForLoad = true)
         {
@@ -34,14 +35,26 @@ namespace brariNo.Tests
             _thread.IsBackground = true;
             _thread.Start();
 
-            Assert.True(WaitUntil(() => Application.OpenForms.OfType<syslog>().Any(f => !f.IsDisposed)), "the window did not open");
-            Form = Application.OpenForms.OfType<syslog>().First(f => !f.IsDisposed);
+            Assert.True(WaitUntil(() => (Form = (syslog)OpenForm(f => f is syslog && !f.IsDisposed)) != null), "the window did not open");
             if (waitForLoad)
             {
                 // Invoke runs only once Load has returned and the message loop is turning.
                 Do(() => { });
                 // The listener rebinds the port on a pool thread after Load.
                 Thread.Sleep(500);
+            }
+        }
+
+        /// <summary>An open window of the program's, read from another thread.</summary>
+        public static Form OpenForm(Func<Form, bool> match)
+        {
+            try
+            {
+                return Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(match);
+            }
+            catch (InvalidOperationException)
+            {
+                return null;
             }
         }
 
@@ -86,14 +99,29 @@ namespace brariNo.Tests
             return Ui(() => Field<System.Collections.Generic.List<NetworkVitalsElement>>("_networkVitalsElements").FirstOrDefault(t => t.Key == address));
         }
 
+        /// <summary>Saves the settings that the next start loads.</summary>
+        public static void Persist(lorreVioSettings settings, long lastUpdateTime = 0)
+        {
+            lorreVioPersistedSettings persisted = new lorreVioPersistedSettings();
+            persisted.Reset();
+            persisted.Settings = settings;
+            persisted.LastUpdateTime = lastUpdateTime;
+            persisted.Save();
+        }
+
+        public static PictureBox Light(Control tile, string name)
+        {
+            return (PictureBox)tile.Controls.Find(name, true).Single();
+        }
+
         public static bool Shows(PictureBox box, string image)
         {
             return ((Bitmap)box.Image).GetPixel(0, 0) == ((Bitmap)Images.GetObject(image)).GetPixel(0, 0);
         }
 
-        public static void Send(string message, int port = 514)
+        public static void Send(string message, string from = "127.0.0.1", int port = 514)
         {
-            using (UdpClient udp = new UdpClient())
+            using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Parse(from), 0)))
             {
                 byte[] data = Encoding.ASCII.GetBytes(message);
                 udp.Send(data, data.Length, "127.0.0.1", port);

@@ -27,7 +27,7 @@ namespace brariNo.Tests
         public FormHost(bool freshSettings = true, bool waitForLoad = true)
         {
             if (freshSettings)
-                new lorreVioPersistedSettings().Reset();
+                Persist(new lorreVioSettings { EnablePing = true, Interval = 10000, EnableLogging = false, EnableArchive = true });
 
             MethodInfo main = typeof(syslog).Assembly.EntryPoint;
             _thread = new Thread(() => main.Invoke(null, null));
@@ -103,7 +103,6 @@ namespace brariNo.Tests
         public static void Persist(lorreVioSettings settings, long lastUpdateTime = 0)
         {
             lorreVioPersistedSettings persisted = new lorreVioPersistedSettings();
-            persisted.Reset();
             persisted.Settings = settings;
             persisted.LastUpdateTime = lastUpdateTime;
             persisted.Save();

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace brariNo
@@ -16,6 +17,13 @@ namespace brariNo
             WindowsFormsSynchronizationContext.AutoInstall = false;
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // Windows Forms shows its exception dialog when an event handler throws; Mono here
+            // would end the message loop instead, without closing the window or saving settings.
+            Application.ThreadException += delegate(object sender, ThreadExceptionEventArgs e)
+            {
+                if (new ThreadExceptionDialog(e.Exception).ShowDialog() == DialogResult.Abort)
+                    Application.Exit();
+            };
             syslog form = new syslog();
             // Mono answers InvokeRequired with false during Load unless the handle was made
             // first, and the update check would then show the light from a pool thread.

@@ -52,7 +52,7 @@ namespace brariNo.Tests
                 Assert.True(FormHost.WaitUntil(() => host.Tile("127.0.0.10").TotalAlarmCount == 2));
                 Assert.Equal(queued, host.Ui(() => queue.Count));
 
-                // Closed without Save, the dialog changes nothing.
+                // Closed without Save, as its close button closes it, the dialog changes nothing.
                 dialog = OpenDialog(host);
                 dialog.Invoke((MethodInvoker)(() =>
                 {

@@ -517,7 +517,7 @@ namespace brariNo
 
                 //no formatting options here, we're just testing for patterns
                 Regex rxDateTime = new Regex(@"\d{2}/\d{2}/\d{4}\s+\d{2}\:\d{2}\:\d{2}");
-                Regex rxDateTimeZone = new Regex(@"\d{4}\s+\w{3}\s+\d{1,2}\s\d{2}\:\d{2}\:\d{2}\sTZ\-|\+");
+                Regex rxDateTimeZone = new Regex(@"\d{4}\s+\w{3}\s+\d{1,2}\s\d{2}\:\d{2}\:\d{2}\sTZ[\-\+]");
                 Regex rxCiscoDateTime = new Regex(@"\w{3}\s+\d{1,2}\s\d{2}\:\d{2}\:\d{2}\s\w{3}\s\d{4}\s");
                 Regex rxSyslogDate = new Regex(@"\w{3}\s+\d{1,2}\s+\d{2}\:\d{2}\:\d{2}");
 

@@ -55,14 +55,16 @@ namespace brariNo.Tests
                 "<13>2024 Oct 11 22:14:15 TZ-05:00 host app: year first with zone",
                 "<13>Oct 11 22:14:15 UTC 2024 : %SYS-5-CONFIG_I: Configured from console",
                 "<13>Oct 11 22:14:15 host app: plain syslog date form",
+                "<13>Oct 11 22:14:15 host g++: a plus in the first characters",
                 "<13>host app: a message that carries no date at all");
 
-            Assert.Equal(new[] { "10/11/2024 22:14:15", "2024 Oct 11 22:14:15 ", "Oct 11 22:14:15 UTC 2024 ", "Oct 11 22:14:15" },
-                received.Take(4).Select(e => e.Date));
+            Assert.Equal(new[] { "10/11/2024 22:14:15", "2024 Oct 11 22:14:15 ", "Oct 11 22:14:15 UTC 2024 ", "Oct 11 22:14:15", "Oct 11 22:14:15" },
+                received.Take(5).Select(e => e.Date));
             Assert.Equal(new[] { "host app: slash date and time form", "host app: year first with zone",
-                "%SYS-5-CONFIG_I: Configured from console", "host app: plain syslog date form", "host app: a message that carries no date at all" },
+                "%SYS-5-CONFIG_I: Configured from console", "host app: plain syslog date form", "host g++: a plus in the first characters",
+                "host app: a message that carries no date at all" },
                 received.Select(e => e.Details));
-            DateTime date = DateTime.Parse(received[4].Date);
+            DateTime date = DateTime.Parse(received[5].Date);
             Assert.True(Math.Abs((DateTime.Now - date).TotalMinutes) < 1);
         }
 

@@ -289,11 +289,6 @@ namespace brariNo
             InitializeControls();
         }
 
-        ~NetworkVitalsElement()
-        {
-            toolTip.Dispose();
-        }
-
         private void InitializeControls()
         {
             pictureBoxAvailability.Size = new Size(10, 11);
@@ -445,7 +440,7 @@ namespace brariNo
         /// </summary>
         public override bool Equals(object obj)
         {
-            if (((NetworkVitalsElement)obj).Key == this.Key)
+            if (obj is NetworkVitalsElement && ((NetworkVitalsElement)obj).Key == this.Key)
                 return true;
             else
                 return false;
@@ -453,7 +448,7 @@ namespace brariNo
 
         public override int GetHashCode()
         {
-            return this.Key.GetHashCode();
+            return this.Key == null ? 0 : this.Key.GetHashCode();
         }
 
         private void NetworkVitalsElement_Click(object sender, EventArgs e)
@@ -673,8 +668,8 @@ namespace brariNo
 
         void IDisposable.Dispose()
         {
-            if(this.Disposing)
-             toolTip.Dispose();
+            // Component.Dispose releases the tile and, through components, its tooltip.
+            this.Dispose();
         }
     }
 

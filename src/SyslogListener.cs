@@ -123,7 +123,7 @@ namespace brariNo
                     if (Socket.OSSupportsIPv6)
                     {
                         _addressFamily = addressFamily;
-                        _receiverAddress = hostName + "[IPV4:" + udpPort.ToString() + "]";
+                        _receiverAddress = hostName + "[IPV6:" + udpPort.ToString() + "]";
                     }
                     else
                     {
@@ -421,8 +421,8 @@ namespace brariNo
 
                 // Splitting on both angle brackets turns "<34>Oct 11 22:14:15 ..." into "", "34"
                 // and "Oct 11 22:14:15 ...", so fewer than three parts means no priority field. A
-                // later '<' or '>' splits again, so only the text up to it is parsed.
-                string[] arrayFirstSplit = sysMsg.syslogMessage.Split("<>".ToCharArray());
+                // later '<' or '>' stays in the third part with the rest of the text.
+                string[] arrayFirstSplit = sysMsg.syslogMessage.Split("<>".ToCharArray(), 3);
 
                 if (arrayFirstSplit.Length > 2)
                 {

@@ -922,12 +922,12 @@ namespace brariNo
                     if (myRequestState.requestData.Length > 1)
                     {
                         // The response body must be "number#tooltip" with exactly one '#'.
-                        // Anything else, or a body of 0 or 1 character, is ignored. A non-numeric
-                        // first part throws FormatException, which is not caught here.
+                        // Anything else, a non-numeric first part, or a body of 0 or 1 character,
+                        // is ignored.
                         string[] values = myRequestState.requestData.ToString().Split('#');
-                        if (values.Length == 2)
+                        long intVal;
+                        if (values.Length == 2 && long.TryParse(values[0], out intVal))
                         {
-                            long intVal = System.Convert.ToInt64(values[0]);
 
                             DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0);
                             DateTime now = DateTime.UtcNow;

@@ -111,6 +111,19 @@ namespace brariNo.Tests
             }
         }
 
+        [Fact]
+        public void TilesCompareByKeyAndDisposeThroughTheInterface()
+        {
+            // Before its owner gives it a key, a tile can be hashed, and it compares unequal to
+            // what is no tile.
+            NetworkVitalsElement tile = new NetworkVitalsElement();
+            Assert.Single(new System.Collections.Generic.HashSet<NetworkVitalsElement> { tile, new NetworkVitalsElement() });
+            Assert.False(tile.Equals(null) || tile.Equals(new Label()));
+
+            using (tile) { }
+            Assert.True(tile.IsDisposed);
+        }
+
         private static ContextMenuStrip Menu(Control tile)
         {
             return tile.Controls.Find("labelAgentAddress", true).Single().ContextMenuStrip;

@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using brariNo.HttpUtils;
 
 namespace brariNo.Tests
 {
@@ -16,7 +17,7 @@ namespace brariNo.Tests
             private readonly byte[] _body;
             public int Requests;
 
-            public NoticeServer(long stamp, string text)
+            public NoticeServer(object stamp, string text)
             {
                 _body = Encoding.ASCII.GetBytes(stamp + "#" + text);
                 _listener.Prefixes.Add("http://127.0.0.1:8515/");
@@ -81,6 +82,16 @@ namespace brariNo.Tests
             using (FormHost host = new FormHost())
             {
                 Assert.Equal(1, server.Requests);
+                Assert.False(host.Ui(() => host.Field<PictureBox>("picTopOn").Visible));
+            }
+
+            // A reply that holds no stamp is ignored, and the start that waits for it goes on.
+            HttpWebRequest_BeginGetResponse.allDone.Reset();
+            using (new NoticeServer("soon", "No stamp"))
+            using (FormHost host = new FormHost(waitForLoad: false))
+            {
+                try { Assert.True(HttpWebRequest_BeginGetResponse.allDone.WaitOne(10000)); }
+                finally { HttpWebRequest_BeginGetResponse.allDone.Set(); }
                 Assert.False(host.Ui(() => host.Field<PictureBox>("picTopOn").Visible));
             }
         }

@@ -316,7 +316,7 @@ namespace brariNo
             this.picTopOn.ResumeLayout(false);
             this.ResumeLayout(false);
         }
-		private Toolbar frm;
+		private Toolbar toolbar;
 
 		#endregion
 
@@ -444,15 +444,15 @@ namespace brariNo
 
 			this.panelUpdateLight.Left = 100;
 
-			frm = new Toolbar();
-			frm.Show();
+			toolbar = new Toolbar();
+			toolbar.Show();
 
-			frm.OnClose += new brariNo.Toolbar.OnCloseEventHandler(toolbar_OnClose);
-			frm.OnSettings += new brariNo.Toolbar.OnSettingsEventHandler(toolbar_OnSettings);
-			frm.Move += new EventHandler(toolbar_Move);
+			toolbar.OnClose += new brariNo.Toolbar.OnCloseEventHandler(toolbar_OnClose);
+			toolbar.OnSettings += new brariNo.Toolbar.OnSettingsEventHandler(toolbar_OnSettings);
+			toolbar.Move += new EventHandler(toolbar_Move);
 			// Making this form the owner keeps the toolbar above it and minimizes and closes the
 			// toolbar with it.
-			frm.Owner = this;
+			toolbar.Owner = this;
 		}
 
         ~syslog()
@@ -768,12 +768,12 @@ namespace brariNo
 		{
 			// The toolbar fades to 0.3 while the widget has focus and comes back to 0.7 when it
 			// loses focus.
-			frm.Opacity = 0.7;
+			toolbar.Opacity = 0.7;
 		}
 
 		private void syslog_Activated(object sender, EventArgs e)
 		{
-			frm.Opacity = 0.3;
+			toolbar.Opacity = 0.3;
 		}
 
         /// <summary>
@@ -1032,7 +1032,7 @@ namespace brariNo
 			_settingsForm.Move += new EventHandler(_settingsForm_Move);
 
 			this.Opacity = 0.3;
-			frm.Hide();
+			toolbar.Hide();
 
 			_settingsForm.LoadSettings(_settings);
 			_settingsShowing = true;
@@ -1041,7 +1041,7 @@ namespace brariNo
 			_settingsForm.ShowDialog();
 			_settingsShowing = false;
 			this.Opacity = 1.0;
-			frm.Show();
+			toolbar.Show();
 		}
 
 		private void _settingsForm_Move(object sender, EventArgs e)
@@ -1109,7 +1109,7 @@ namespace brariNo
 				_manual = true;
 				// This is the inverse of PositionToolbar: the form sits 1 px left of the toolbar
 				// and 2 px higher.
-				this.Location = new Point(frm.Location.X - this.Width - 1, frm.Location.Y - 2);
+				this.Location = new Point(toolbar.Location.X - this.Width - 1, toolbar.Location.Y - 2);
 				_manual = false;
 			}
 		}
@@ -1124,7 +1124,7 @@ namespace brariNo
 		{
 			// The toolbar sits 1 px right of the form and 2 px lower. toolbar_Move applies the
 			// reverse offset.
-			frm.Location = new Point(Location.X + Width + 1, Location.Y + 2);
+			toolbar.Location = new Point(Location.X + Width + 1, Location.Y + 2);
 		}
 
 		#endregion

@@ -7,7 +7,7 @@ namespace brariNo.Tests
     {
         private static Settings OpenDialog(FormHost host)
         {
-            Control button = host.Field<Toolbar>("frm").Controls.Find("panelSettings", true)[0];
+            Control button = host.Field<Toolbar>("toolbar").Controls.Find("panelSettings", true)[0];
             // ShowDialog holds the form's thread in the dialog's own loop, so the click is posted.
             host.Form.BeginInvoke((MethodInvoker)(() => FormHost.RaiseClick(button)));
             Settings dialog = null;

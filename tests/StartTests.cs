@@ -12,7 +12,7 @@ namespace brariNo.Tests
         {
             using (FormHost host = new FormHost())
             {
-                Toolbar toolbar = host.Field<Toolbar>("frm");
+                Toolbar toolbar = host.Field<Toolbar>("toolbar");
                 Assert.True(host.Ui(() => host.Form.Visible && toolbar.Visible));
                 Assert.True(host.Form.Connected);
                 Assert.StartsWith("Listening on UDP port 514", host.ToolTipOf(host.Find<Label>("labelMostAlarmedDevices")));

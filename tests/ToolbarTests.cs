@@ -13,7 +13,7 @@ namespace brariNo.Tests
         {
             using (FormHost host = new FormHost())
             {
-                Toolbar toolbar = host.Field<Toolbar>("frm");
+                Toolbar toolbar = host.Field<Toolbar>("toolbar");
                 int width = host.Form.Width;
 
                 host.Do(() => host.Form.Location = new Point(200, 150));
@@ -33,7 +33,7 @@ namespace brariNo.Tests
             FormHost host = new FormHost();
             FormHost.Persist(new lorreVioSettings { Interval = 7000 });
 
-            host.Do(() => FormHost.RaiseClick(host.Field<Toolbar>("frm").Controls.Find("panelClose", true)[0]));
+            host.Do(() => FormHost.RaiseClick(host.Field<Toolbar>("toolbar").Controls.Find("panelClose", true)[0]));
             host.Dispose();
 
             Assert.True(host.Form.IsDisposed);

@@ -1922,12 +1922,12 @@ namespace brariNo
 				{
 					Debug.Print(_driveInfo.TotalFreeSpace.ToString());
 					Debug.Print(_driveInfo.TotalSize.ToString());
-					long total = _driveInfo.TotalFreeSpace;
-					long free = _driveInfo.TotalSize;
+					long free = _driveInfo.TotalFreeSpace;
+					long total = _driveInfo.TotalSize;
 					// This is free space as a percentage of the drive's size. For example, 40 GB
 					// free on a 500 GB drive gives 8, which is below 10 and turns writing off. 50
 					// GB free gives exactly 10, which still passes.
-					double percentFree = (double)total / (double)free * 100;
+					double percentFree = (double)free / total * 100;
 					if (percentFree < 10)
 					{
 						// Both flags stay false after this. Only a settings save through

@@ -605,8 +605,8 @@ namespace brariNo
 
                 if (!System.IO.File.Exists(_archiveFile))
                 {
-                    _fsDebug = System.IO.File.Create(_archiveFile);
-                    _fsDebug.Close();
+                    _fsArchive = System.IO.File.Create(_archiveFile);
+                    _fsArchive.Close();
                 }
 
                 return true;

@@ -428,8 +428,7 @@ namespace brariNo
 
 		public syslog()
 		{
-			AppDomain ad = AppDomain.CurrentDomain;
-			ad.UnhandledException += new UnhandledExceptionEventHandler(currentDomain_UnhandledException);
+			AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(currentDomain_UnhandledException);
 
 			InitializeComponent();
 
@@ -530,9 +529,6 @@ namespace brariNo
 
 		private void InitializeConfiguration()
 		{
-			string elementKey = string.Empty;
-			string elementValue = string.Empty;
-			
 			if(ConfigurationManager.AppSettings.AllKeys == null || ConfigurationManager.AppSettings.AllKeys.Length <= 0)
 			{
 				// app configuration is empty, make sure we have some default settings
@@ -565,8 +561,8 @@ namespace brariNo
             _debugFile = _logDir + "lorrevio6xPro_" + fileDateString + _extension;
             _archiveFile = _logDir + "syslog_archive_" + fileDateString + _extension;
 
-            bool log = OpenOrCreateDebugFile();
-            bool archive = OpenOrCreateArchiveFile();
+            OpenOrCreateDebugFile();
+            OpenOrCreateArchiveFile();
 
             assembly = null;
             assemblyDir = null;
@@ -824,7 +820,7 @@ namespace brariNo
                 RequestState rs = new RequestState();
                 rs.request = _httpRequest;
 
-                IAsyncResult result = (IAsyncResult)_httpRequest.BeginGetResponse(new AsyncCallback(ResponseCallback), rs);
+                IAsyncResult result = _httpRequest.BeginGetResponse(new AsyncCallback(ResponseCallback), rs);
                 ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, new WaitOrTimerCallback(HttpWebRequest_BeginGetResponse.TimeoutCallback), _httpRequest, HttpWebRequest_BeginGetResponse.DefaultTimeout, true);
 
                 // This blocks the calling thread, the UI thread on a timer tick, until a callback
@@ -876,7 +872,7 @@ namespace brariNo
                 myRequestState.streamResponse = responseStream;
 
                 // Begin reading the contents of the response.
-                IAsyncResult asynchronousResult = (IAsyncResult)responseStream.BeginRead(myRequestState.BufferRead, 0, HttpWebRequest_BeginGetResponse.BUFFER_SIZE, new AsyncCallback(ReadCallBack), myRequestState);
+                responseStream.BeginRead(myRequestState.BufferRead, 0, HttpWebRequest_BeginGetResponse.BUFFER_SIZE, new AsyncCallback(ReadCallBack), myRequestState);
                 // Returning here skips allDone.Set(). The waiting thread stays blocked until
                 // ReadCallBack finishes the body or an error path below sets the event.
                 return;
@@ -912,7 +908,7 @@ namespace brariNo
                     // Each chunk is decoded as ASCII on its own and appended, so the body is built
                     // up across repeated BeginRead calls.
                     myRequestState.requestData.Append(Encoding.ASCII.GetString(myRequestState.BufferRead, 0, read));
-                    IAsyncResult asynchronousResult = (IAsyncResult)responseStream.BeginRead(myRequestState.BufferRead, 0, HttpWebRequest_BeginGetResponse.BUFFER_SIZE, new AsyncCallback(ReadCallBack), myRequestState);
+                    responseStream.BeginRead(myRequestState.BufferRead, 0, HttpWebRequest_BeginGetResponse.BUFFER_SIZE, new AsyncCallback(ReadCallBack), myRequestState);
                     // Same pattern as ResponseCallback: only the final read, or an error, releases
                     // allDone.
                     return;
@@ -1214,9 +1210,7 @@ namespace brariNo
                         si = null;
                     }
 
-                    NetworkVitalsElement ne = null;
-
-                    ne = _networkVitalsElements.Find(delegate(NetworkVitalsElement obj)
+                    NetworkVitalsElement ne = _networkVitalsElements.Find(delegate(NetworkVitalsElement obj)
                     {
                         return obj.Key == e.AgentAddress.Trim().ToLower();
                     });
@@ -1243,10 +1237,9 @@ namespace brariNo
                     // new row? create graphic representation
                     if (newAgent)
                     {
-                        int index = -1;
                         // The new row's slot is the number of rows currently shown. Beyond the
                         // fifth it is not drawn until the next refresh re-sorts the list.
-                        index = panelNetworkVitals.Controls.Count;
+                        int index = panelNetworkVitals.Controls.Count;
                         AddVitalsRowToDisplay(ne, index);
                     }
 
@@ -1341,7 +1334,7 @@ namespace brariNo
 				else
 				{
 					// A synchronous call will cause a deadlock when called from a timer event.  Use asynchronous call instead.
-					IAsyncResult r = _testAvailabilityDelegate.BeginInvoke(_networkVitalsElements[i].Key, null, null);
+					_testAvailabilityDelegate.BeginInvoke(_networkVitalsElements[i].Key, null, null);
 				}
 			}
 		}
@@ -1583,9 +1576,7 @@ namespace brariNo
 			{
 				DebugLog(string.Format("{0} :: DEBUG : {1} : Deleting agent [{2}]", DateTime.Now.ToString("G"), thisFunc, agent));
 
-				int index = -1;
-
-				index = _networkVitalsElements.FindIndex(delegate(NetworkVitalsElement obj)
+				int index = _networkVitalsElements.FindIndex(delegate(NetworkVitalsElement obj)
 				{
 					return obj.Key == ip;
 				});

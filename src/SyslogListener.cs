@@ -336,7 +336,7 @@ namespace brariNo
         }
         #endregion
 
-        #region ProcessNotification, ProcessRequest, ParseString, Complete
+        #region ProcessNotification
         /// <summary>
         /// do your work here.
         /// </summary>

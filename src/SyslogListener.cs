@@ -509,7 +509,7 @@ namespace brariNo
                 int lengthOfMatchString = 35; //the max length for what we need to match to find the date/timestamp
                 // Patterns are tested against at most the first 35 characters, so a date further
                 // in is ignored. The match itself is then taken from the full string.
-                if (remainingString.Length < 35)
+                if (remainingString.Length < lengthOfMatchString)
                 {
                     lengthOfMatchString = remainingString.Length;
                 }
